@@ -9,6 +9,8 @@ using System.Windows.Shapes;
 using Microsoft.Xna.Framework;
 using JelloPhysics;
 using System.Windows.Media.Animation;
+using Point = System.Windows.Point;
+using Color = System.Windows.Media.Color;
 
 namespace Demo {
     /// <summary>
@@ -23,6 +25,7 @@ namespace Demo {
         Random rand = new Random();
 
         public Window1() {
+            InitializeComponent();
             CompositionTarget.Rendering += new EventHandler( Storyboard_Completed );
         }
 

@@ -12,7 +12,7 @@ namespace JelloPhysics {
 
             for ( int i = 0; i < mPointMasses.Count; i++ ) {
                 PointMass p = mPointMasses[i];
-                p.Force += new Vector2( 0, -9.8f * mPointMasses[i].Mass );
+                p.Force += new Vector2( 0, -9.8f * p.Mass );
             }
         }
     }

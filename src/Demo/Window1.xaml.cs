@@ -72,7 +72,7 @@ namespace Demo {
             float scale = (float) ( 1 + 2 * rand.NextDouble() );
             FallingBody b = new FallingBody(world, s, 1f, 40f, 100, 10f, 100f, 10f, 
                                 new Vector2((float)(rand.NextDouble() * worldVisibleWidth - worldVisibleWidth/2), 20f), 
-                                MathHelper.ToRadians(new Random().Next(360)),
+                                MathHelper.ToRadians(rand.Next(360)),
                                 new Vector2(scale));
 
             int numPoints = s.Vertices.Count;

@@ -26,7 +26,7 @@ namespace Demo {
 
         public Window1() {
             InitializeComponent();
-            CompositionTarget.Rendering += new EventHandler( Storyboard_Completed );
+            CompositionTarget.Rendering += new EventHandler( CompositionTarget_Rendering );
         }
 
         void CreatePlatforms() {
@@ -85,7 +85,7 @@ namespace Demo {
             CreatePlatforms();
         }
 
-        void Storyboard_Completed( object sender, EventArgs e ) {
+        void CompositionTarget_Rendering( object sender, EventArgs e ) {
             double width = LayoutRoot.ActualWidth;
             double height = LayoutRoot.ActualHeight;
 
